@@ -66,18 +66,20 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.RealTimeClock
                 RedirectStandardOutput = true
             };
 
-            var process = Process.Start(startInfo);
-            process.WaitForExit();
-            
-            if (process.ExitCode != 0)
+            using (var process = Process.Start(startInfo))
             {
-                var message = "w32tm didn't return 0 as ExitCode";
-                LOG.Error(message);
-                EventLogUtils.WriteEntryInEvents(message, EventLogEntryType.Warning, WindowsEventCodes.RealTimeClockCMDExitError);
-                return null;
-            }
+                process.WaitForExit();
             
-            return process.StandardOutput.ReadToEnd();
+                if (process.ExitCode != 0)
+                {
+                    var message = "w32tm didn't return 0 as ExitCode";
+                    LOG.Error(message);
+                    EventLogUtils.WriteEntryInEvents(message, EventLogEntryType.Warning, WindowsEventCodes.RealTimeClockCMDExitError);
+                    return null;
+                }
+            
+                return process.StandardOutput.ReadToEnd();
+            }
         }
 
         public override void CollectNewDataClasses(ProviderStateFile providerStateFile, IDataClassCollector dataClassCollector)
@@ -153,8 +155,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.RealTimeClock
         {
             try
             {
-                var sc = new ServiceController("W32Time");
-                return sc.Status == ServiceControllerStatus.Running;
+                using (var sc = new ServiceController("W32Time"))
+                {
+                    return sc.Status == ServiceControllerStatus.Running;
+                }
             }
             catch (Exception e)
             {
