@@ -33,8 +33,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.RealTimeClock
 
         private void SetupDictionary(string input)
         {
-            // The lazy group stops at the first colon and '.' does not cross a newline, so "a:
-            // b:c" gives value "b:c". Lines with no colon do not match and take no number.
+            // The lazy group stops at the first colon and '.' does not cross a newline, so
+            // "a: b:c" gives value "b:c". Lines with no colon do not match and take no number.
             var schema = new Regex("(.+?)\\:(.+)[\\n]?");
             var mc = schema.Matches(input);
 
