@@ -35,8 +35,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.RealTimeClock
         {
             // The lazy group stops at the first colon and '.' does not cross a newline, so
             // "a: b:c" gives value "b:c". Lines with no colon do not match and take no number.
-            var schema = new Regex("(.+?)\\:(.+)[\\n]?");
-            var mc = schema.Matches(input);
+            var regex = new Regex("(.+?)\\:(.+)[\\n]?");
+            var mc = regex.Matches(input);
 
             _dictionary = new Dictionary<int, string>();
             var i = 0;
@@ -184,8 +184,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.RealTimeClock
         private int CalculateLastSyncError(Dictionary<int, string> dictionary)
         {
             var lastSyncError = 0;
-            var schema = new Regex("([0-9]+)");
-            var mc = schema.Matches(dictionary[15]);
+            var regex = new Regex("([0-9]+)");
+            var mc = regex.Matches(dictionary[15]);
             // Takes the first run of digits: "x 123 y 45" gives 123. With no digits the result is
             // 0, and a run too large for int throws.
             if (mc.Count > 0) lastSyncError = int.Parse(mc[0].ToString());
